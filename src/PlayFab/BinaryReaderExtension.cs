@@ -1,0 +1,7 @@
+namespace PlayFab
+{
+    /// <summary>
+    /// Error callback for PlayFab API requests.
+    /// </summary>
+    public delegate void ErrorCallback(PlayFabError error);
+}
