@@ -1,0 +1,61 @@
+using System.Diagnostics;
+
+namespace StoneTower.Tests;
+
+/// <summary>
+/// Runs the player as a user starts it, with its own data folder, feeding it typed commands.
+/// </summary>
+internal sealed class Game
+{
+    public readonly string Data = Directory.CreateTempSubdirectory("stone-tower-").FullName;
+
+    /// <summary>
+    /// Drops a stone from near the top of the screen and waits for it to land.
+    /// </summary>
+    public static string Drop(int x = 360)
+    {
+        return $"press {x} 1000\nrelease\nwait 2\n";
+    }
+
+    public static string Repeat(string commands, int times)
+    {
+        return string.Concat(Enumerable.Repeat(commands, times));
+    }
+
+    public string Play(string commands, string account = null)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "StoneTower.dll"))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true
+        };
+        start.Environment["STONE_TOWER_DATA"] = Data;
+        start.Environment["STONE_TOWER_SEED"] = "7";
+        if (account != null)
+        {
+            start.Environment["STONE_TOWER_FACEBOOK"] = account;
+        }
+        using Process player = Process.Start(start);
+        player.StandardInput.Write(commands);
+        player.StandardInput.Close();
+        string output = player.StandardOutput.ReadToEnd();
+        player.WaitForExit();
+        return output;
+    }
+
+    /// <summary>
+    /// The screens that the commands' "show" printed, in order.
+    /// </summary>
+    public string[] Screens(string commands, string account = null)
+    {
+        return Play(commands, account).Split("== screen:").Skip(1).ToArray();
+    }
+
+    /// <summary>
+    /// Saves a preference as a run of the game would have, before the player starts.
+    /// </summary>
+    public void Save(string key, string value)
+    {
+        File.AppendAllText(Path.Combine(Data, "prefs.txt"), key + "\t" + value + "\n");
+    }
+}
