@@ -154,6 +154,8 @@ public class GameController : MonoBehaviour
 
         audioSource = GetComponent<AudioSource>();
 
+        initiateValues();
+
         Mode("MainMenu");
     }
 
