@@ -146,7 +146,7 @@ internal static class Scenes
         GameObject camera = Placed("LevelCamera", 0, 0);
         camera.AddComponent<Camera>();
         camera.AddComponent<LevelCamera>();
-        foreach (var (name, x, y, speed, width) in new[] { ("Cloud1", -2f, 4f, 0.4f, 2f), ("Cloud2", 3f, 5.5f, 0.25f, 3f) })
+        foreach (var (name, x, y, speed, width) in new[] { ("Cloud1", -2f, 4f, 0.4f, 2f), ("Cloud2", 5.5f, 5.5f, 0.5f, 3f) })
         {
             GameObject cloud = Placed(name, x, y);
             cloud.AddComponent<Renderer>().bounds = new Bounds { size = new Vector3(width, 1, 0) };
