@@ -194,7 +194,7 @@ internal static class Scenes
         GameObject camera = Make(root, "MainCamera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0, 0, -10);
+        camera.transform.position = new Vector3(0, 1, -10);
         game.CameraTransform = camera.transform;
         GameObject overview = Make(root, "OverviewCamera", false);
         overview.AddComponent<Camera>();
