@@ -13,9 +13,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -96,9 +94,9 @@ namespace Facebook.Unity
             {
                 result.Error = "An active access token must be used to query information about the current user.";
             }
-            else if (query != "/me" || method != HttpMethod.GET)
+            else if (query != "/me")
             {
-                result.Error = "Unsupported request: " + method + " " + query;
+                result.Error = "Unsupported request: " + query;
             }
             else
             {

@@ -80,22 +80,21 @@ namespace PlayFab
                 errorCallback?.Invoke(new PlayFabError { ErrorMessage = "User not found for this Facebook access token" });
                 return;
             }
-            bool newlyCreated = account == null;
-            if (newlyCreated)
+            if (account == null)
             {
                 account = new Account { PlayFabId = (accounts.Count + 1).ToString("X16"), FacebookToken = request.AccessToken };
                 accounts.Add(account);
                 Save(accounts);
             }
             playFabId = account.PlayFabId;
-            resultCallback?.Invoke(new LoginResult { PlayFabId = playFabId, NewlyCreated = newlyCreated });
+            resultCallback?.Invoke(new LoginResult { PlayFabId = playFabId });
         }
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, ErrorCallback errorCallback)
         {
             if (AsPlayer(errorCallback, (player, accounts) => player.DisplayName = request.DisplayName))
             {
-                resultCallback?.Invoke(new UpdateUserTitleDisplayNameResult { DisplayName = request.DisplayName });
+                resultCallback?.Invoke(new UpdateUserTitleDisplayNameResult());
             }
         }
 
@@ -160,12 +159,7 @@ namespace PlayFab
                     DisplayName = a.DisplayName,
                     StatValue = a.Statistics[statisticName],
                     Position = position,
-                    Profile = new PlayerProfileModel
-                    {
-                        PlayerId = a.PlayFabId,
-                        DisplayName = constraints != null && constraints.ShowDisplayName ? a.DisplayName : null,
-                        AvatarUrl = constraints != null && constraints.ShowAvatarUrl ? a.AvatarUrl : null
-                    }
+                    Profile = new PlayerProfileModel { AvatarUrl = constraints != null && constraints.ShowAvatarUrl ? a.AvatarUrl : null }
                 }).ToList()
             };
         }
@@ -183,7 +177,6 @@ namespace PlayFab.ClientModels
     public class LoginResult
     {
         public string PlayFabId;
-        public bool NewlyCreated;
     }
 
     public class UpdateUserTitleDisplayNameRequest
@@ -193,7 +186,6 @@ namespace PlayFab.ClientModels
 
     public class UpdateUserTitleDisplayNameResult
     {
-        public string DisplayName;
     }
 
     public class UpdateAvatarUrlRequest
@@ -242,8 +234,6 @@ namespace PlayFab.ClientModels
 
     public class PlayerProfileModel
     {
-        public string PlayerId;
-        public string DisplayName;
         public string AvatarUrl;
     }
 
