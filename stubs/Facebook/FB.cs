@@ -49,6 +49,8 @@ namespace Facebook.Unity
 
     public static class FB
     {
+        private static string account;
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -77,15 +79,13 @@ namespace Facebook.Unity
             }
             string id = (hash % 1000000000000000).ToString();
             AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + id, UserId = id };
-            callback?.Invoke(new Result { RawResult = JsonSerializer.Serialize(new { access_token = "token-" + id, user_id = id }) });
+            callback?.Invoke(new Result { RawResult = "{}" });
         }
 
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
         }
-
-        private static string account;
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
