@@ -348,13 +348,15 @@ namespace UnityEngine
                 float next = bottom - body.speed * dt;
 
                 BoxCollider2D support = null;
+                float supportTop = 0;
                 foreach (BoxCollider2D other in boxes)
                 {
                     float top = other.transform.position.y + other.size.y / 2;
                     bool across = Math.Abs(other.transform.position.x - at.x) < (other.size.x + box.size.x) / 2;
-                    if (other != box && across && top <= bottom + 1e-4f && top >= next && (support == null || top > support.transform.position.y + support.size.y / 2))
+                    if (other != box && across && top <= bottom + 1e-4f && top >= next && (support == null || top > supportTop))
                     {
                         support = other;
+                        supportTop = top;
                     }
                 }
                 if (support == null)
@@ -363,7 +365,7 @@ namespace UnityEngine
                     body.contact = null;
                     continue;
                 }
-                box.transform.position = new Vector3(at.x, support.transform.position.y + support.size.y / 2 + half, at.z);
+                box.transform.position = new Vector3(at.x, supportTop + half, at.z);
                 body.speed = 0;
                 if (body.contact != support)
                 {
