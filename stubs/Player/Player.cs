@@ -109,7 +109,7 @@ public static class Player
         AudioSource music = root.GetComponent<AudioSource>();
         Console.WriteLine("== screen: scene " + Engine.sceneName + ", " + Engine.time.ToString("0.00") + " s" + (Time.timeScale == 0 ? ", paused" : ""));
         Console.WriteLine("music: " + (music.clip == null ? "none" : music.clip.name + " at volume " + music.volume) + (music.mute ? ", muted" : ""));
-        Console.WriteLine("camera at y " + Camera.main.transform.position.y.ToString("0.00") + ", overview camera " + (root.transform.Find("OverviewCamera").gameObject.activeSelf ? "on" : "off"));
+        Console.WriteLine("camera at y " + Camera.main.transform.position.y.ToString("0.00") + ", overview camera " + (GameController.instance.OverviewCameraTransform.gameObject.activeSelf ? "on" : "off"));
         foreach (Transform panel in root.transform.Find("Canvas"))
         {
             Print(panel.gameObject, "");
