@@ -93,11 +93,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Seeded from the STONE_TOWER_SEED setting when it is given, so a run can be repeated.
+    /// Seeded from the GAME_SEED setting when it is given, so a run can be repeated.
     /// </summary>
     public static class Random
     {
-        private static readonly System.Random numbers = int.TryParse(Environment.GetEnvironmentVariable("STONE_TOWER_SEED"), out int seed) ? new System.Random(seed) : new System.Random();
+        private static readonly System.Random numbers = int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out int seed) ? new System.Random(seed) : new System.Random();
 
         public static int Range(int minInclusive, int maxExclusive)
         {
@@ -279,7 +279,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Ints, floats and strings kept in prefs.txt in the data folder that the STONE_TOWER_DATA
+    /// Ints, floats and strings kept in prefs.txt in the data folder that the GAME_DATA
     /// setting names ("data" by default), written on every change.
     /// </summary>
     public static class PlayerPrefs
@@ -288,7 +288,7 @@ namespace UnityEngine
 
         internal static string DataFolder
         {
-            get { return Environment.GetEnvironmentVariable("STONE_TOWER_DATA") ?? "data"; }
+            get { return Environment.GetEnvironmentVariable("GAME_DATA") ?? "data"; }
         }
 
         private static string FilePath

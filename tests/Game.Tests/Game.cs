@@ -1,13 +1,13 @@
 using System.Diagnostics;
 
-namespace StoneTower.Tests;
+namespace Game.Tests;
 
 /// <summary>
 /// Runs the player as a user starts it, with its own data folder, feeding it typed commands.
 /// </summary>
 internal sealed class Game
 {
-    public readonly string Data = Directory.CreateTempSubdirectory("stone-tower-").FullName;
+    public readonly string Data = Directory.CreateTempSubdirectory("game-").FullName;
 
     /// <summary>
     /// Drops a stone from near the top of the screen and waits for it to land.
@@ -24,16 +24,16 @@ internal sealed class Game
 
     public string Play(string commands, string account = null)
     {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "StoneTower.dll"))
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll"))
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true
         };
-        start.Environment["STONE_TOWER_DATA"] = Data;
-        start.Environment["STONE_TOWER_SEED"] = "7";
+        start.Environment["GAME_DATA"] = Data;
+        start.Environment["GAME_SEED"] = "7";
         if (account != null)
         {
-            start.Environment["STONE_TOWER_FACEBOOK"] = account;
+            start.Environment["GAME_FACEBOOK"] = account;
         }
         using Process player = Process.Start(start);
         player.StandardInput.Write(commands);

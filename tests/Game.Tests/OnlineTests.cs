@@ -1,4 +1,4 @@
-namespace StoneTower.Tests;
+namespace Game.Tests;
 
 public class OnlineTests
 {
@@ -61,6 +61,6 @@ public class OnlineTests
     {
         string output = new Game().Play("click Share\n");
 
-        Assert.Contains("Share: Stone Tower!\nI challenge you to beat me!\n", output);
+        Assert.Contains("\nI challenge you to beat me!\n\nDownload for Android:\n", output);
     }
 }

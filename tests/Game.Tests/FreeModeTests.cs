@@ -1,4 +1,4 @@
-namespace StoneTower.Tests;
+namespace Game.Tests;
 
 public class FreeModeTests
 {
