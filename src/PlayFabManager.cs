@@ -144,8 +144,8 @@ public class PlayFabManager : MonoBehaviour
 	private void OnFacebookLoggedIn(ILoginResult result)
 	{
 		// A null result is treated as success, so the token is read from the current access token
-		// rather than the result.
-		if (result == null || string.IsNullOrEmpty(result.Error))
+		// rather than the result; a cancelled login leaves no token and counts as failed.
+		if ((result == null || string.IsNullOrEmpty(result.Error)) && FB.IsLoggedIn)
 		{
 			var request = new LoginWithFacebookRequest { CreateAccount = true, AccessToken = AccessToken.CurrentAccessToken.TokenString };
 			PlayFabClientAPI.LoginWithFacebook(request, OnPlayfabFacebookAuthComplete, OnPlayfabFacebookAuthFailed);

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON): signs in the account that the
-// GAME_FACEBOOK setting names ("Player" by default) and answers the Graph API's "/me".
+// GAME_FACEBOOK setting names ("Player" by default; empty cancels) and answers the Graph API's "/me".
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -71,6 +71,12 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             account = System.Environment.GetEnvironmentVariable("GAME_FACEBOOK") ?? "Player";
+            // An empty setting is a user who cancels the login dialog: no token and no error.
+            if (account.Length == 0)
+            {
+                callback?.Invoke(new Result { RawResult = "{\"cancelled\":true}" });
+                return;
+            }
             // The user id is a hash of the account name, the same on every run.
             ulong hash = 14695981039346656037;
             foreach (char c in account)

@@ -22,6 +22,16 @@ public class OnlineTests
     }
 
     [Fact]
+    public void CancelledLoginLeavesThePlayerLoggedOut()
+    {
+        string output = new Game().Play("click facebookButton\nwait 0.1\nshow\n", "");
+
+        Assert.Contains("Facebook Auth Failed", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("facebookButton [facebookLoggedOut] (button)\n    facebookText \"Challenge other players!\"", output);
+    }
+
+    [Fact]
     public void ResultsArePostedToTheBoardOfTheirSaveKeyOnlyWhenLoggedIn()
     {
         Game game = new Game();
