@@ -288,9 +288,8 @@ public class ChallengeModeController : MonoBehaviour
     {
         if (!gameController.isPaused)
         {
-            // Each call adds 0.01 seconds regardless of the real time between Invoke calls, so the
-            // clock runs at frame rate and not at wall time.
-            levelTimer += timerUpdate;
+            // Invoke runs this at most once a frame, so each call adds the frame's time.
+            levelTimer += Time.deltaTime;
             niceTime = NiceTime(levelTimer);
             gameController.ChallengeModeTime.text = niceTime;
         }
@@ -302,7 +301,7 @@ public class ChallengeModeController : MonoBehaviour
         var seconds = Mathf.FloorToInt(f - minutes * 60);
         // The third field is hundredths: 75.25 seconds gives 1 minute, 15 seconds and 25, shown as
         // 1:15:25.
-        float fraction = (f * 100) % 100;
+        int fraction = Mathf.FloorToInt((f * 100) % 100);
         return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, fraction);
     }
     public void StopTimer()

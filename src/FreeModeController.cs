@@ -244,7 +244,7 @@ public class FreeModeController : MonoBehaviour
 	{
 		if (!gameController.isPaused)
 		{
-			levelTimer += timerUpdate;
+			levelTimer += Time.deltaTime;
 			niceTime = NiceTime(levelTimer);
 			gameController.FreeModeTime.text = niceTime;
 		}
@@ -254,7 +254,7 @@ public class FreeModeController : MonoBehaviour
 	{
 		var minutes = Mathf.FloorToInt(f / 60);
 		var seconds = Mathf.FloorToInt(f - minutes * 60);
-		float fraction = (f * 100) % 100;
+		int fraction = Mathf.FloorToInt((f * 100) % 100);
 		return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, fraction);
 	}
 	public void StopTimer()

@@ -286,12 +286,12 @@ public class LevelModeController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reschedules itself every timerUpdate (0.01 s). It adds a fixed 0.01 per call, so it counts
-	/// calls rather than measured time. While paused it keeps rescheduling but adds nothing.
+	/// Reschedules itself every timerUpdate (0.01 s). Invoke runs it at most once a frame, so it adds
+	/// the frame's time. While paused it keeps rescheduling but adds nothing.
 	/// </summary>
 	public void TimeLevel() {
 		if (!gameController.isPaused) {
-		    levelTimer += timerUpdate;
+		    levelTimer += Time.deltaTime;
 		    niceTime = NiceTime(levelTimer);
 		    gameController.LevelModeTime.text = niceTime;
 	    }
@@ -305,7 +305,7 @@ public class LevelModeController : MonoBehaviour {
 	public string NiceTime (float f) {
 	    int minutes = Mathf.FloorToInt(f / 60F);
 	    int seconds = Mathf.FloorToInt(f - minutes * 60);
-	    float milliSeconds = f * 100 % 100;
+	    int milliSeconds = Mathf.FloorToInt(f * 100 % 100);
 	    return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, milliSeconds);
 	}
 
@@ -324,7 +324,7 @@ public class LevelModeController : MonoBehaviour {
 
 	public void CountDownTimeLevel() {
 		if (!gameController.isPaused) {
-		    levelTimer -= timerUpdate;
+		    levelTimer -= Time.deltaTime;
 		    niceTime = NiceTime(levelTimer);
 		    gameController.LevelModeTime.text = niceTime;
     	}

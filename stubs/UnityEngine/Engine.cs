@@ -1,9 +1,10 @@
 // Stand-in for the engine's runtime (UnityEngine): the frame loop that sends the scripts' messages
-// (Awake, OnEnable, OnDisable, Start, Update, OnCollisionEnter2D), runs Invoke calls and coroutines,
-// moves falling bodies, destroys objects and loads scenes.
+// (Awake, OnEnable, OnDisable, Start, Update, OnCollisionEnter2D, OnDestroy), runs Invoke calls and
+// coroutines, moves falling bodies, destroys objects and loads scenes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -11,7 +12,10 @@ namespace UnityEngine
 {
     internal static class Engine
     {
-        public const float Step = 0.01f;
+        /// <summary>
+        /// The frame step in seconds: the GAME_STEP setting when it is given, else 0.01.
+        /// </summary>
+        public static readonly float Step = float.TryParse(Environment.GetEnvironmentVariable("GAME_STEP"), NumberStyles.Float, CultureInfo.InvariantCulture, out float step) ? step : 0.01f;
         public const float Gravity = 9.81f;
 
         public static readonly List<GameObject> roots = new List<GameObject>();
@@ -219,6 +223,11 @@ namespace UnityEngine
             return new Coroutine();
         }
 
+        public static void StopAllCoroutines(MonoBehaviour owner)
+        {
+            routines.RemoveAll(r => r.owner == owner);
+        }
+
         /// <summary>
         /// Runs a coroutine to its next yield: null or a finished WWW waits a frame,
         /// WaitForSeconds waits scaled seconds.
@@ -272,6 +281,10 @@ namespace UnityEngine
             {
                 behaviour.live = false;
                 Send(behaviour, "OnDisable");
+            }
+            foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().Where(b => b.awoken))
+            {
+                Send(behaviour, "OnDestroy");
             }
             foreach (Component component in go.components)
             {

@@ -55,6 +55,14 @@ public class FreeModeTests
     }
 
     [Fact]
+    public void TimerCountsRealSecondsAtSixtyFramesASecond()
+    {
+        string screen = new Game { Step = "0.0166667" }.Screens("click FreeMode\nclick Easy\nwait 2.5\nshow\n")[0];
+
+        Assert.Contains("FreeModeTime \"0:02:", screen);
+    }
+
+    [Fact]
     public void PauseStopsTimeUntilResumedAndIsRefusedOnceTheRunIsOver()
     {
         string[] screens = new Game().Screens("click FreeMode\nclick Easy\nwait 1\nclick Pause\nshow\nwait 2\nshow\nclick Resume\nkey escape\nshow\nkey escape\nwait 1\nshow\n" + Game.Drop(100) + "wait 1\nclick Pause\nkey escape\nshow\n");

@@ -10,6 +10,11 @@ internal sealed class Game
     public readonly string Data = Directory.CreateTempSubdirectory("game-").FullName;
 
     /// <summary>
+    /// The frame step in seconds that the player runs; its own default when null.
+    /// </summary>
+    public string Step;
+
+    /// <summary>
     /// Drops a stone from near the top of the screen and waits for it to land.
     /// </summary>
     public static string Drop(int x = 360)
@@ -31,6 +36,10 @@ internal sealed class Game
         };
         start.Environment["GAME_DATA"] = Data;
         start.Environment["GAME_SEED"] = "7";
+        if (Step != null)
+        {
+            start.Environment["GAME_STEP"] = Step;
+        }
         if (account != null)
         {
             start.Environment["GAME_FACEBOOK"] = account;

@@ -101,6 +101,20 @@ public class LevelTests
     }
 
     [Theory]
+    [InlineData("Levels\nclick Level1", "LevelModeTime \"0:02:")]
+    [InlineData("Levels\nclick Level3", "LevelModeTime \"0:17:")]
+    [InlineData("Challenges\nclick Challenge1", "ChallengeModeTime \"0:02:")]
+    public void TimersCountRealSecondsAtSixtyFramesASecond(string open, string time)
+    {
+        Game game = new Game { Step = "0.0166667" };
+        game.Save("Level2Score", "i5");
+
+        string screen = game.Screens("click " + open + "\nclick Start\nwait 2.5\nshow\n")[0];
+
+        Assert.Contains(time, screen);
+    }
+
+    [Theory]
     [InlineData("Levels\nclick Level1", "LevelModeOverviewSwitchButton")]
     [InlineData("Challenges\nclick Challenge1", "ChallengeModeOverviewSwitchButton")]
     public void OverviewButtonWorksInLevelsAndChallenges(string open, string button)
