@@ -23,10 +23,23 @@ public class AdsManager : MonoBehaviour
         string appId = "YOUR_ADMOB_APP_ID";
         MobileAds.Initialize(appId);
 
-        // A single shared instance; handlers are attached once, in RegisterAdEvents.
+        // A single shared instance; handlers are attached in RegisterAdEvents and taken off in
+        // OnDestroy.
         rewardBasedVideo = RewardBasedVideoAd.Instance;
 
         RegisterAdEvents();
+    }
+
+    // The shared instance outlives this manager, so its handlers are taken off again.
+    void OnDestroy()
+    {
+        rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+        rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+        rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+        rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+        rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+        rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+        rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
     }
 
     private void RequestRewardBasedVideo()
