@@ -199,8 +199,8 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides every panel and clears the pause and game-over flags. Each Mode call then enables only
-    /// what its screen shows.
+    /// Hides every panel, clears the pause and game-over flags and stops a pending ShowHeights. Each
+    /// Mode call then enables only what its screen shows.
     /// </summary>
     private void DisableModes()
     {
@@ -221,6 +221,7 @@ public class GameController : MonoBehaviour
         PausePanel.gameObject.SetActive(false);
         ScreenShot.gameObject.SetActive(false);
         Heights.gameObject.SetActive(false);
+        StopAllCoroutines();
 
         isPaused = false;
         isGameOver = false;
