@@ -171,7 +171,11 @@ public class LeaderboardManager : MonoBehaviour
             using (WWW www = new WWW(ImageURL))
             {
                 yield return www;
-                RawImageTransform.GetComponent<RawImage>().texture = www.texture;
+                // The row may have been cleared while the picture loaded.
+                if (RawImageTransform)
+                {
+                    RawImageTransform.GetComponent<RawImage>().texture = www.texture;
+                }
             }
         }
     }
@@ -185,10 +189,10 @@ public class LeaderboardManager : MonoBehaviour
     {
         LoginPanel.gameObject.SetActive(false);
 
-        // After login, reloads the global board if the panel is still open.
+        // After login, reloads the global board, and marks its tab, if the panel is still open.
         if (LeaderboardPanel.gameObject.activeInHierarchy)
         {
-            PlayFabManager.instance.GetGlobalLeaderboardPlayerList(LeaderboardMode);
+            GetGlobalPlayersData();
         }
     }
 
