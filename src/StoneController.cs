@@ -68,8 +68,8 @@ public class StoneController : MonoBehaviour
 				if (!isTouched && SoundManager.instance.soundStatus)
 				{
 					audioSource.Play();
-					isTouched = true; 
 				}
+				isTouched = true;
 
 				break;
 			}
