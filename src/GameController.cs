@@ -474,21 +474,15 @@ public class GameController : MonoBehaviour
         // Keys follow the list above ShowLeaderboard, e.g. level 2 gives "Level2".
         if (isFreeMode)
         {
-            {
-                LeaderboardManager.instance.ShowLeaderboard("FreeMode" + freeModeLevel);
-            }
+            LeaderboardManager.instance.ShowLeaderboard("FreeMode" + freeModeLevel);
         }
         else if (isLevelMode)
         {
-            {
-                LeaderboardManager.instance.ShowLeaderboard("Level"+currentLevel);
-            }
+            LeaderboardManager.instance.ShowLeaderboard("Level"+currentLevel);
         }
         else if (isChallengeMode)
         {
-            {
-                LeaderboardManager.instance.ShowLeaderboard("Challenge"+ currentChallenge);
-            }
+            LeaderboardManager.instance.ShowLeaderboard("Challenge"+ currentChallenge);
         }
     }
 
