@@ -7,8 +7,7 @@ using System;
 /// </summary>
 public class SaveManager : MonoBehaviour 
 {
-	public static
-	 void SaveLevelData(LevelData levelData)
+	public static void SaveLevelData(LevelData levelData)
 	{
 		// Previous bests are read first, so each field is written only when it beats the stored
 		// value.
@@ -52,8 +51,7 @@ public class SaveManager : MonoBehaviour
 		}
 	}
 
-	public static
-	 LevelData GetLevelData(int levelNumber)
+	public static LevelData GetLevelData(int levelNumber)
 	{
 		LevelData levelData = new LevelData();
 
@@ -68,8 +66,7 @@ public class SaveManager : MonoBehaviour
 		return levelData;
 	}
 
-	public static
-	 void SaveFreeModeData(FreeModeData freeModeData)
+	public static void SaveFreeModeData(FreeModeData freeModeData)
 	{
 		FreeModeData last_data = GetFreeModeData(freeModeData.LevelMode);
 
@@ -102,8 +99,7 @@ public class SaveManager : MonoBehaviour
 		}
 	}
 
-	public static
-	 FreeModeData GetFreeModeData(string levelMode)
+	public static FreeModeData GetFreeModeData(string levelMode)
 	{
 		FreeModeData freeModeData = new FreeModeData();
 
@@ -117,8 +113,7 @@ public class SaveManager : MonoBehaviour
 		return freeModeData;
 	}
 
-	public static
-	 void SaveChallengeData(ChallengeData challengeData)
+	public static void SaveChallengeData(ChallengeData challengeData)
 	{
 		ChallengeData last_data = GetChallengeData(challengeData.ChallengeNumber);
 
@@ -152,8 +147,7 @@ public class SaveManager : MonoBehaviour
 		}
 	}
 
-	public static
-	 ChallengeData GetChallengeData(int challengeNumber)
+	public static ChallengeData GetChallengeData(int challengeNumber)
 	{
 		ChallengeData challengeData = new ChallengeData();
 
