@@ -120,7 +120,7 @@ public class LevelModeController : MonoBehaviour {
             // one dropped stone is pending at a time.
             if (Input.GetButtonDown("Fire1") && canInstantiate && !isUIIntersected) {
 				Vector2 touchPos = Camera.main.ScreenToWorldPoint(new Vector2(Input.mousePosition.x, Input.mousePosition.y));
-				currentStone = Instantiate(StonePrefabs[nextStoneID], new Vector2(touchPos.x, touchPos.y), Quaternion.identity) as GameObject;
+				currentStone = Instantiate(StonePrefabs[nextStoneID], new Vector2(touchPos.x, touchPos.y), Quaternion.identity);
 
                 // While held, the stone is kinematic, cannot rotate and has no collider, so it
                 // follows the pointer without disturbing the tower.
@@ -169,12 +169,12 @@ public class LevelModeController : MonoBehaviour {
 		// The upper bound is exclusive. StonePrefabs uses the same index, so it needs at least as
 		// many entries as StoneImages.
 		nextStoneID = Random.Range(0, StoneImages.Length);
-		var stonePicture = gameController.LevelModeStoneImage.GetComponent<Image>();
-		var stonePictureTemp = StoneImages[nextStoneID];
+		var stoneImage = gameController.LevelModeStoneImage.GetComponent<Image>();
+		var sprite = StoneImages[nextStoneID];
 
 		// The preview is one fifth of the sprite rect. A 200x100 sprite shows as 40x20.
-		stonePicture.rectTransform.sizeDelta = new Vector2 (stonePictureTemp.rect.size.x / 5, stonePictureTemp.rect.size.y / 5);
-		stonePicture.sprite = stonePictureTemp;
+		stoneImage.rectTransform.sizeDelta = new Vector2 (sprite.rect.size.x / 5, sprite.rect.size.y / 5);
+		stoneImage.sprite = sprite;
     }
 
 	private void UpdateStoneCounter() {
@@ -233,10 +233,10 @@ public class LevelModeController : MonoBehaviour {
         // The camera target is the highest stone, never below initialCameraHeight, ignoring a
         // stone still held.
         highestStone = gameController.initialCameraHeight;
-        GameObject[] objectsWithTag = GameObject.FindGameObjectsWithTag("Stone");
-        foreach (GameObject objectValue in objectsWithTag) {
-            if (objectValue.transform.position.y > highestStone && objectValue != currentStone) {
-                highestStone = objectValue.transform.position.y;
+        GameObject[] allStones = GameObject.FindGameObjectsWithTag("Stone");
+        foreach (GameObject stone in allStones) {
+            if (stone.transform.position.y > highestStone && stone != currentStone) {
+                highestStone = stone.transform.position.y;
             }
         }
 
@@ -266,18 +266,18 @@ public class LevelModeController : MonoBehaviour {
     }
 
     public void DestroyStone(Transform stone) {
-		var stoneDestructionAssets = gameController.StoneDestruction;
-		var stoneDestruction = Instantiate(stoneDestructionAssets, new Vector2(stone.position.x, stone.position.y), Quaternion.identity) as GameObject;
+		var destructionPrefab = gameController.StoneDestruction;
+		var destructionClone = Instantiate(destructionPrefab, new Vector2(stone.position.x, stone.position.y), Quaternion.identity);
 		if (SoundManager.instance.soundStatus) {
 			try {
-				stoneDestruction.GetComponent<AudioSource>().Play();
+				destructionClone.GetComponent<AudioSource>().Play();
 			} catch (System.Exception e) {			
 				Debug.Log("Cannot Play Sound " + e);
 			}
         }
         Destroy(stone.gameObject);
 		// The effect is removed after 2 seconds, independent of the stone.
-		Destroy(stoneDestruction, 2f);
+		Destroy(destructionClone, 2f);
 	}
 
 	// Timer
