@@ -28,7 +28,7 @@ public class FreeModeButtonController : MonoBehaviour {
 	private string NiceTime (float f) {
 	    int minutes = Mathf.FloorToInt(f / 60F);
 	    int seconds = Mathf.FloorToInt(f - minutes * 60);
-	    float milliSeconds = f * 100 % 100;
-	    return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, milliSeconds);
+	    float fraction = f * 100 % 100;
+	    return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, fraction);
 	}
 }

@@ -305,8 +305,8 @@ public class LevelModeController : MonoBehaviour {
 	public string NiceTime (float f) {
 	    int minutes = Mathf.FloorToInt(f / 60F);
 	    int seconds = Mathf.FloorToInt(f - minutes * 60);
-	    int milliSeconds = Mathf.FloorToInt(f * 100 % 100);
-	    return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, milliSeconds);
+	    int fraction = Mathf.FloorToInt(f * 100 % 100);
+	    return string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, fraction);
 	}
 
 	public void StopTimer() {
