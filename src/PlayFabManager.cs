@@ -167,8 +167,7 @@ public class PlayFabManager : MonoBehaviour
 		CurrentPlayerID = result.PlayFabId;
 
 		// Getting profile pic and name
-		string query = "/me";
-		FB.API(query, HttpMethod.GET, (IGraphResult queryResult) =>
+		FB.API("/me", HttpMethod.GET, (IGraphResult queryResult) =>
 		{
 			// Assumes the response carries "name" and "id"; a missing key throws inside this
 			// callback.
@@ -184,13 +183,13 @@ public class PlayFabManager : MonoBehaviour
 
 			UpdateProfileUI();
 
-			var dreq = new UpdateUserTitleDisplayNameRequest { DisplayName = FbName };
+			var displayNameRequest = new UpdateUserTitleDisplayNameRequest { DisplayName = FbName };
 			// Display name and avatar are copied to PlayFab so leaderboard entries can show them;
 			// failures are ignored.
-			PlayFabClientAPI.UpdateUserTitleDisplayName(dreq, (UpdateUserTitleDisplayNameResult updateResult) =>{}, (PlayFab.PlayFabError updateError) =>{});
+			PlayFabClientAPI.UpdateUserTitleDisplayName(displayNameRequest, (UpdateUserTitleDisplayNameResult updateResult) =>{}, (PlayFab.PlayFabError updateError) =>{});
 
-			var areq = new UpdateAvatarUrlRequest { ImageUrl = profilePictureUrl };
-			PlayFabClientAPI.UpdateAvatarUrl(areq, (EmptyResult updateResult) =>{}, (PlayFab.PlayFabError updateError) =>{});
+			var avatarRequest = new UpdateAvatarUrlRequest { ImageUrl = profilePictureUrl };
+			PlayFabClientAPI.UpdateAvatarUrl(avatarRequest, (EmptyResult updateResult) =>{}, (PlayFab.PlayFabError updateError) =>{});
 		}, null);
 	}
 
